@@ -49,7 +49,8 @@ namespace SYNOVEX
 
         private void ShowData()
         {
-            this.dataGridView.DataSource = appData.ChannelInfos;
+            // Through a BindingSource, since Mono makes the columns of a bare array read-only.
+            this.dataGridView.DataSource = new BindingSource(appData.ChannelInfos, null);
             this.propertyGrid.SelectedObject = appData;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Ports;
 using System.Text;
+using System.Threading;
 
 namespace SYNOVEX
 {
@@ -51,6 +52,7 @@ namespace SYNOVEX
         private const int ChannelSize = 80;
         private const int SettingsSize = 16;
         private const int MemorySize = ChannelCount * ChannelSize + SettingsSize;
+        private const int ReplyTimeout = 2000;
 
         public volatile bool flagTransmitting = false;
         public volatile STATE state = STATE.HandShakeStep1;
@@ -78,14 +80,13 @@ namespace SYNOVEX
         }
 
         /// <summary>
-        /// A radio that does not answer within ReadTimeout, or answers out of turn, ends in FAILURE.
+        /// A radio that does not answer within ReplyTimeout, or answers out of turn, ends in FAILURE.
         /// </summary>
         public WRIFREQ_RESULT DoIt()
         {
             flagTransmitting = true;
             try
             {
-                sP.ReadTimeout = 2000;
                 sP.DiscardInBuffer();
                 state = STATE.HandShakeStep1;
                 if (Ask(Encoding.ASCII.GetBytes("PROGRAM"), 1)[0] != ACK)
@@ -154,14 +155,24 @@ namespace SYNOVEX
         }
 
         /// <summary>
-        /// Sends a command and waits for an answer of exactly count bytes.
+        /// Sends a command and waits for an answer of exactly count bytes. The deadline is kept here:
+        /// Mono's SerialPort.ReadTimeout starts again whenever a signal, such as the collector's,
+        /// breaks its wait, so it never ends while the progress thread runs.
         /// </summary>
         private byte[] Ask(byte[] command, int count)
         {
             sP.Write(command, 0, command.Length);
             byte[] answer = new byte[count];
+            DateTime deadline = DateTime.Now.AddMilliseconds(ReplyTimeout);
             for (int got = 0; got < count; )
-                got += sP.Read(answer, got, count - got);
+            {
+                if (sP.BytesToRead > 0)
+                    got += sP.Read(answer, got, count - got);
+                else if (DateTime.Now < deadline)
+                    Thread.Sleep(1);
+                else
+                    throw new TimeoutException();
+            }
             return answer;
         }
 

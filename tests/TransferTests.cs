@@ -33,9 +33,9 @@ namespace SYNOVEX.Tests
             data.Sql = 9;
             data.FhssMode = 2;
 
-            FormProgressBar write = Transfer(main, "写频");
+            FormProgressBar write = Transfer(main, "写频", Cable.Port);
             Assert.Equal("成功!", write.Controls["lab_progress"].Text);
-            FormProgressBar read = Transfer(new FormMain(), "读频");
+            FormProgressBar read = Transfer(new FormMain(), "读频", Cable.Port);
             Assert.Equal(DialogResult.OK, read.DialogResult);
             Assert.Equal(Fields(data), Fields(read.appData));
         }
@@ -56,10 +56,11 @@ namespace SYNOVEX.Tests
         }
 
         [Fact]
-        public void SilentPortGivesFailureWithinSeconds()
+        public void SilentPortGivesFailureWithinSecondsWhileTheDialogPolls()
         {
             Stopwatch watch = Stopwatch.StartNew();
-            Assert.Equal(WRIFREQ_RESULT.FAILURE, Run(Cable.SilentPort, port => new WriFreq(port, Cable.Password)));
+            FormProgressBar read = Transfer(new FormMain(), "读频", Cable.SilentPort);
+            Assert.Equal("失败!", read.Controls["lab_progress"].Text);
             Assert.InRange(watch.Elapsed.TotalSeconds, 0, 10);
         }
 
@@ -79,11 +80,11 @@ namespace SYNOVEX.Tests
         /// <summary>
         /// Presses Start in the dialog that the main window opens, and waits for the outcome.
         /// </summary>
-        private static FormProgressBar Transfer(FormMain main, string title)
+        private static FormProgressBar Transfer(FormMain main, string title, string portName)
         {
             FormProgressBar form = new FormProgressBar(main, new AppData());
             form.Text = title;
-            form.portName = Cable.Port;
+            form.portName = portName;
             form.Show();
             Button start = (Button)form.Controls["pB_btnStart"];
             start.PerformClick();

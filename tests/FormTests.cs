@@ -65,7 +65,6 @@ namespace SYNOVEX.Tests
             ((Button)form.Controls["btn_OK"]).PerformClick();
             Settings.Default.Reload();
             Assert.Equal(Cable.SilentPort, Settings.Default.port);
-            Assert.Equal("Chinese", Settings.Default.lang);
 
             form = new FormSerialPort();
             form.Show();

@@ -188,16 +188,20 @@ namespace SYNOVEX
         {
             WRIFREQ_RESULT result = WRIFREQ_RESULT.FAILURE;
             
-            if (this.Text == "读频" || this.Text == "Read")
+            // The title, text boxes and checkbox belong to the UI thread, so they are read there.
+            this.Invoke(new MethodInvoker(delegate
             {
-                // Read needs only the port and password. Write also passes the data, the new
-                // password and whether to change it.
-                wF = new WriFreq(this.sP,this.tB_Password.Text);
-            }
-            else
-            {
-                wF = new WriFreq(sP, appData, this.tB_Password.Text,this.tB_NewPassword.Text,this.cB_ModifyPassword.Checked);
-            }
+                if (this.Text == "读频" || this.Text == "Read")
+                {
+                    // Read needs only the port and password. Write also passes the data, the new
+                    // password and whether to change it.
+                    wF = new WriFreq(this.sP,this.tB_Password.Text);
+                }
+                else
+                {
+                    wF = new WriFreq(sP, appData, this.tB_Password.Text,this.tB_NewPassword.Text,this.cB_ModifyPassword.Checked);
+                }
+            }));
             result = wF.DoIt();
             if (result == WRIFREQ_RESULT.PASSWORD_ERROR)
             {

@@ -355,13 +355,17 @@ namespace SYNOVEX
             
 
         }
+        // An update that the poller sent before it was stopped can arrive after HandleWFResult has
+        // re-enabled Start. It is stale then, and would hide the outcome.
         private void UpdataWFProgress(int value)
         {
-            this.progressBar.Value = value;
+            if (!this.pB_btnStart.Enabled)
+                this.progressBar.Value = value;
         }
         private void UpdataWFProgressText(string text)
         {
-            this.lab_progress.Text = text;
+            if (!this.pB_btnStart.Enabled)
+                this.lab_progress.Text = text;
         }
         /// <summary>
         /// 是否修改密码的逻辑

@@ -92,6 +92,10 @@ namespace SYNOVEX.Tests
             while (!start.Enabled && watch.Elapsed.TotalSeconds < 20)
                 Application.DoEvents();
             Assert.True(start.Enabled);
+            // Progress updates still on their way must not hide the outcome.
+            watch.Restart();
+            while (watch.Elapsed.TotalSeconds < 0.5)
+                Application.DoEvents();
             return form;
         }
 

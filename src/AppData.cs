@@ -135,8 +135,7 @@ namespace SYNOVEX
         {
             BinaryFormatter binFmt = new BinaryFormatter();
             binFmt.Binder = new AppDataBinder();
-            AppData sr = (AppData)binFmt.Deserialize(s);
-            return sr;
+            return (AppData)binFmt.Deserialize(s);
         }
 
         private sealed class AppDataBinder : SerializationBinder
